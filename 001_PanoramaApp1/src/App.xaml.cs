@@ -6,12 +6,19 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.Windows.Threading;
+using PanoramaApp1.Model;
+using PanoramaApp1.ViewModel;
 
 namespace PanoramaApp1
 {
     public partial class App : Application
     {
         public PhoneApplicationFrame RootFrame { get; private set; }
+        private static ToDoViewModel viewModel;
+        public static ToDoViewModel ViewModel
+        {
+            get { return viewModel; }
+        }
         public App()
         {
             // Registered before InitializeComponent so exceptions thrown while the XAML loads also
@@ -26,6 +33,16 @@ namespace PanoramaApp1
                 Application.Current.Host.Settings.EnableFrameRateCounter = true;
                 PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Disabled;
             }
+            string DBConnectionString = "Data Source=isostore:/ToDo.sdf";
+            using (ToDoDataContext db = new ToDoDataContext(DBConnectionString))
+            {
+                if (db.DatabaseExists() == false)
+                {
+                    db.CreateDatabase();
+                }
+            }
+            viewModel = new ToDoViewModel(DBConnectionString);
+            viewModel.LoadCollectionsFromDatabase();
         }
         private void Application_Launching(object sender, LaunchingEventArgs e)
         {
