@@ -19,6 +19,18 @@ namespace PanoramaApp1.Tests
         }
 
         [Fact]
+        public void EmptyViews_Open()
+        {
+            Start();
+            Assert.StartsWith("PivotPage1\n  Grid LayoutRoot", Do("go /PivotPage1.xaml", "show").Replace("\r", ""));
+            Deployment.Current.Dispatcher.Invoke(() =>
+            {
+                Assert.IsType<System.Windows.Controls.Grid>(new PanoramaUserControl().Content);
+                Assert.IsType<System.Windows.Controls.Grid>(new WindowsPhoneControl1().Content);
+            });
+        }
+
+        [Fact]
         public void AboutItems_OpenEmailBrowserAndMarketplace()
         {
             Start();

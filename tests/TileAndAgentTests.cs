@@ -43,11 +43,11 @@ namespace PanoramaApp1.Tests
         {
             Start();
             var agent = new ScheduledTaskAgent1.ScheduledAgent();
-            Call(agent, "wc_DownloadStringCompleted2", null, Downloaded(
-                "<GeocodeResponse><result><address_component><short_name>Brno</short_name><type>locality</type></address_component></result></GeocodeResponse>"));
-            Assert.Contains("Tile /:  |", Do("tiles"));
             Call(agent, "wc_DownloadStringCompleted", null, Downloaded(
                 "<data><current_condition><temp_C>4</temp_C><weatherIconUrl>http://x/clear_sky_night.png</weatherIconUrl><weatherDesc>Clear</weatherDesc></current_condition></data>"));
+            Assert.Contains("Tile /:  |", Do("tiles"));
+            Call(agent, "wc_DownloadStringCompleted2", null, Downloaded(
+                "<GeocodeResponse><result><address_component><short_name>Brno</short_name><type>locality</type></address_component></result></GeocodeResponse>"));
             Assert.Contains("Tile /: 4 °C Brno | /Images/200-bile/night.png | Tap for forecast | Clear", Do("tiles"));
         }
     }
