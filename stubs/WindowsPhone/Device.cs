@@ -54,7 +54,6 @@ namespace System.Device.Location
 
         public double MovementThreshold { get; set; }
         public GeoPositionPermission Permission { get; private set; }
-        public GeoPositionStatus Status { get; private set; }
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
 
@@ -86,7 +85,6 @@ namespace System.Device.Location
             Raise(() =>
             {
                 if (!started) return;
-                Status = status;
                 if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(status));
             });
         }

@@ -237,11 +237,6 @@ namespace System.Windows.Threading
             queue.Add(a);
         }
 
-        public void BeginInvoke(Delegate d, params object[] args)
-        {
-            BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
         internal void Invoke(Action a)
         {
