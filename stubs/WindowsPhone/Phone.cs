@@ -192,7 +192,6 @@ namespace Microsoft.Phone.Scheduler
     {
         internal readonly ManualResetEventSlim Completed = new ManualResetEventSlim();
         protected void NotifyComplete() { Completed.Set(); }
-        protected void Abort() { Completed.Set(); }
     }
 
     public abstract class ScheduledTaskAgent : BackgroundAgent
