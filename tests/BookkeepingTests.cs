@@ -37,6 +37,9 @@ namespace PanoramaApp1.Tests
             var item = App.ViewModel.OutcomeToDoItems.Single();
             Assert.Equal(12.5, item.Price);
             Assert.Equal("餐饮", item.Type.Name);
+            AddEntry("NewOutcomePage", "8", "晚饭", "2026-12-10");
+            Do("restart");
+            Assert.Equal("我的支出", App.ViewModel.CategoriesList.Single().Name);
         }
 
         [Fact]
@@ -52,7 +55,7 @@ namespace PanoramaApp1.Tests
         }
 
         [Fact]
-        public void EntryPages_RejectMissingAmountsAndLongNotes()
+        public void EntryPages_RejectMissingAmountsAndLongNotes_AndKeepAnEntryWithNoType()
         {
             Start();
             Assert.Contains("textBlock5: 今天没有花钱吗？", AddEntry("NewOutcomePage", "", "x", "2026-12-10"));
@@ -60,6 +63,9 @@ namespace PanoramaApp1.Tests
             Assert.Contains("MessageBox [备注]: 快写成作文了，挑重点写吧……", Do("type textBox1 5", "type textBox2 一二三四五六七八九十一二三四五六七八九十一", "tap appBarCheckButton"));
             Assert.Contains("textBlock5: 今天没有收入吗？", AddEntry("NewIncomePage", "-1", "x", "2026-12-10"));
             Assert.Empty(App.ViewModel.AllToDoItems);
+            AddEntry("NewOutcomePage", "5", "x", DateTime.Today.ToString("yyyy-MM-dd"));
+            Do("restart");
+            Assert.Null(App.ViewModel.OutcomeToDoItems.Single().Type);
         }
 
         [Fact]
@@ -76,6 +82,10 @@ namespace PanoramaApp1.Tests
             Assert.Contains("支出：12.5", screen);
             Assert.Contains("收入：100", Do("date datePicker2 2026-11-11", "tap appBarSearchButton", "show"));
             Assert.Contains("MessageBox [日期错误]: 起始日期居然比结束日期还晚？", Do("date datePicker1 2026-11-12", "tap appBarSearchButton"));
+            // Untouched pickers hold the time of day: today counts whole, tomorrow not at all.
+            AddEntry("NewOutcomePage", "2", "早饭", DateTime.Today.ToString("yyyy-MM-dd"));
+            AddEntry("NewOutcomePage", "4", "明天", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+            Assert.Contains("支出：2\n", Do("go /View/StatisticsPage.xaml", "tap appBarSearchButton", "show").Replace("\r", ""));
         }
 
         [Fact]

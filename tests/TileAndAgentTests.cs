@@ -24,7 +24,7 @@ namespace PanoramaApp1.Tests
         }
 
         [Fact]
-        public void Agent_UpdatesEveryTileFromAFreshFix_AndCompletesWithTheServerDown()
+        public void Agent_UpdatesEveryTileFromAFreshFix_AndCompletesWithTheServerDownOrNoFix()
         {
             Start();
             Do("tap button1", "gps " + Oslo);
@@ -36,6 +36,7 @@ namespace PanoramaApp1.Tests
             Do("gps " + Praha);
             Assert.Contains(": completed", Do("agent"));
             Assert.Contains(PinnedTile + "-6 °C Oslo", Do("tiles"));
+            Assert.Contains(": completed", Do("gps off", "agent"));
         }
 
         [Fact]

@@ -66,6 +66,8 @@ namespace PanoramaApp1
                 button4.Content = "Switch to Celsius";
             }
 
+            // A watcher from an earlier visit is stopped before it is replaced.
+            if (this.watcher != null) this.watcher.Stop();
             this.watcher = new GeoCoordinateWatcher(GeoPositionAccuracy.Default);
             // Zero means every reported fix raises PositionChanged, so the coordinates are as
             // fresh as possible when the status turns Ready.
@@ -112,6 +114,9 @@ namespace PanoramaApp1
                     }
                     return;
                 case GeoPositionStatus.Ready:
+                    // Ready can come before the first PositionChanged, so the coordinates are read
+                    // from the watcher's current position.
+                    watcher_PositionChanged(sender, new GeoPositionChangedEventArgs<GeoCoordinate>(this.watcher.Position));
                     break;
                 case GeoPositionStatus.Initializing:
                     return;

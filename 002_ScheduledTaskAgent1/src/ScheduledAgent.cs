@@ -61,7 +61,7 @@ namespace ScheduledTaskAgent1
         /// <summary>
         /// Entry point for each scheduled run. The work finishes asynchronously, so NotifyComplete
         /// is called here only if setup throws; otherwise ukonciProgram calls it after both
-        /// downloads report back.
+        /// downloads report back, or the location worker does when no fix comes.
         /// </summary>
         protected override void OnInvoke(ScheduledTask task)
         {
@@ -99,9 +99,13 @@ namespace ScheduledTaskAgent1
             worker.DoWork += (s, a) =>
             {
                 // This blocks the worker thread for up to 10 s while it waits for a fix. If no fix
-                // arrives, PositionChanged never fires, no download starts, and NotifyComplete is
-                // not called.
-                watcher.TryStart(true, TimeSpan.FromMilliseconds(10000));
+                // arrives, PositionChanged never fires and no download starts, so the watcher is
+                // stopped and the task completed here.
+                if (!watcher.TryStart(true, TimeSpan.FromMilliseconds(10000)))
+                {
+                    watcher.Stop();
+                    NotifyComplete();
+                }
             };
             worker.RunWorkerCompleted += (s, a) =>
             {
@@ -124,14 +128,14 @@ namespace ScheduledTaskAgent1
             WebClient webClient = new WebClient();
             // The coordinates go into the query as "lat,lon" with a dot decimal point, for example
             // 50.08,14.42.
-            webClient.DownloadStringAsync(new Uri("http://free.worldweatheronline.com/feed/weather.ashx?q=" + currentLatitude.Replace(",",".") + "," + currentLongitude.Replace(",", ".") +"&format=xml&num_of_days=1&key=YOUR_API_KEY"));
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(wc_DownloadStringCompleted);
+            webClient.DownloadStringAsync(new Uri("http://free.worldweatheronline.com/feed/weather.ashx?q=" + currentLatitude.Replace(",",".") + "," + currentLongitude.Replace(",", ".") +"&format=xml&num_of_days=1&key=YOUR_API_KEY"));
 
             //reversegeocoding
 
             WebClient webClient2 = new WebClient();
-            webClient2.DownloadStringAsync(new Uri("http://maps.google.com/maps/api/geocode/xml?sensor=false&latlng=" + currentLatitude.Replace(",", ".") + "," + currentLongitude.Replace(",", ".")));
             webClient2.DownloadStringCompleted += new DownloadStringCompletedEventHandler(wc_DownloadStringCompleted2);
+            webClient2.DownloadStringAsync(new Uri("http://maps.google.com/maps/api/geocode/xml?sensor=false&latlng=" + currentLatitude.Replace(",", ".") + "," + currentLongitude.Replace(",", ".")));
 
             watcher.Stop();
           

@@ -107,14 +107,15 @@ namespace System.Data.SqlServerCe
         protected override DbParameter CreateDbParameter() { return inner.CreateParameter(); }
 
         /// <summary>
-        /// SQL CE's identity columns, @@IDENTITY and added foreign keys in SQLite's terms. An
-        /// INTEGER primary key is SQLite's own row id, numbered on insert.
+        /// SQL CE's identity columns, @@IDENTITY, a query's TOP and added foreign keys in SQLite's
+        /// terms. An INTEGER primary key is SQLite's own row id, numbered on insert.
         /// </summary>
         private string Translate()
         {
             var sql = CommandText;
             if (Regex.IsMatch(sql, @"^\s*ALTER\s+TABLE\s+.*\bFOREIGN\s+KEY\b", RegexOptions.IgnoreCase | RegexOptions.Singleline)) return null;
             sql = Regex.Replace(sql, @"\bINT\s+NOT\s+NULL\s+IDENTITY\b", "INTEGER NOT NULL", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"^(\s*SELECT)\s+TOP\s*\(\s*(\d+)\s*\)(.*)$", "$1$3 LIMIT $2", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return Regex.Replace(sql, @"CONVERT\s*\(\s*Int\s*,\s*@@IDENTITY\s*\)", "last_insert_rowid()", RegexOptions.IgnoreCase);
         }
 

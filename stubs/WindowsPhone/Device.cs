@@ -54,6 +54,7 @@ namespace System.Device.Location
 
         public double MovementThreshold { get; set; }
         public GeoPositionPermission Permission { get; private set; }
+        public GeoPosition<GeoCoordinate> Position { get; private set; }
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
 
@@ -69,12 +70,14 @@ namespace System.Device.Location
             }
             Permission = GeoPositionPermission.Granted;
             Report(GeoPositionStatus.Initializing);
+            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, fix);
+            // Ready is reported before the first PositionChanged, an order the device may use.
+            Report(GeoPositionStatus.Ready);
             Raise(() =>
             {
                 if (started && PositionChanged != null)
-                    PositionChanged(this, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, fix)));
+                    PositionChanged(this, new GeoPositionChangedEventArgs<GeoCoordinate>(Position));
             });
-            Report(GeoPositionStatus.Ready);
             return true;
         }
 

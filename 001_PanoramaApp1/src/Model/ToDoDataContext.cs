@@ -5,8 +5,8 @@ using System.Data.Linq.Mapping;
 namespace PanoramaApp1.Model
 {
     /// <summary>
-    /// The bookkeeping database: every entry (ToDoItem) has its own category and points at one
-    /// of the types that the user added under a category name.
+    /// The bookkeeping database: every entry (ToDoItem) is filed under a category and points at
+    /// one of the types that the user added under a category name.
     /// </summary>
     public class ToDoDataContext : DataContext
     {

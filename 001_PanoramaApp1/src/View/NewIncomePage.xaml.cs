@@ -30,8 +30,8 @@ namespace PanoramaApp1.View
             }
             else if (textBox1.Text.Length>0 && Double.TryParse(textBox1.Text, out price) && price>0)
             {
-                // Every entry saved here gets a new category named "我的收入", the same name passed to
-                // the type page.
+                // Every entry saved here is filed under the category "我的收入", the same name passed
+                // to the type page.
                 ToDoItem newItem = new ToDoItem() { ItemName = textBox2.Text, 
                 Date = datePicker1.Value.Value, 
                 Price = price,

@@ -16,9 +16,9 @@ namespace PanoramaApp1.View
         }
 
         /// <summary>
-        /// Only the start date is cut to midnight, for the comparison alone. The unmodified picker
-        /// values are what get passed to the search, and the view model applies the next-midnight
-        /// end bound itself.
+        /// The start date is cut to midnight, for the comparison and the search. The end
+        /// picker's value is passed as it is, and the view model applies the next-midnight end
+        /// bound itself.
         /// </summary>
         private void appBarSearchButton_Click(object sender, EventArgs e)
         {
@@ -32,7 +32,7 @@ namespace PanoramaApp1.View
             }
             else
             {
-                App.ViewModel.SearchCollectionsByDate(datePicker1.Value.Value, datePicker2.Value.Value);
+                App.ViewModel.SearchCollectionsByDate(start, datePicker2.Value.Value);
             }
             
             

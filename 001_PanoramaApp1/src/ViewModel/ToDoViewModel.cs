@@ -145,9 +145,10 @@ namespace PanoramaApp1.ViewModel
             OutcomeToDoItems = new ObservableCollection<ToDoItem>();
             foreach (ToDoItem todo in AllToDoItems)
             {
-                // Splits by the type's category name. Entries whose name matches neither literal
-                // appear in AllToDoItems but in neither split list.
-                switch (todo.Type.CategoryName)
+                // Splits by the type's category name, or by the entry's own category when it was
+                // saved with no type. Entries whose name matches neither literal appear in
+                // AllToDoItems but in neither split list.
+                switch (todo.Type != null ? todo.Type.CategoryName : todo.Category.Name)
                 {
                     case "我的收入":
                         IncomeToDoItems.Add(todo);
@@ -193,6 +194,9 @@ namespace PanoramaApp1.ViewModel
         // 添加账单
         public void AddToDoItem(ToDoItem newToDoItem)
         {
+            // An entry files under the stored category of the same name, so the category is
+            // inserted only the first time.
+            newToDoItem.Category = toDoDB.Categories.FirstOrDefault(c => c.Name == newToDoItem.Category.Name) ?? newToDoItem.Category;
             toDoDB.Items.InsertOnSubmit(newToDoItem);
             toDoDB.SubmitChanges();
             AllToDoItems.Add(newToDoItem);
@@ -254,7 +258,7 @@ namespace PanoramaApp1.ViewModel
             // Uses the same exclusive next-midnight bound as the monthly load, so the whole end
             // day is included whatever its time of day.
             IQueryable<ToDoItem> resultsInDb = from todo in toDoDB.Items 
-                                               where todo.Date >= startDate && todo.Date < endDate.AddDays(1) 
+                                               where todo.Date >= startDate && todo.Date < endDate.Date.AddDays(1) 
                                                select todo;
 
             // Each assignment raises PropertyChanged, so bound totals show zero before the sums
