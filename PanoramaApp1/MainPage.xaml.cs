@@ -16,7 +16,6 @@ using Microsoft.Phone.Info;
 using Microsoft.Phone.Tasks;
 using Microsoft.Phone.Scheduler;
 using System.Windows.Threading;
-using System.IO;
 
 namespace PanoramaApp1
 {
@@ -197,7 +196,7 @@ namespace PanoramaApp1
                     string[] ItemSplit = item.Split('~');
 
                     DataNode NewNode = new DataNode();
-                    NewNode.id = Convert.ToInt32(i);
+                    NewNode.id = i;
                     string UrlPic = ItemSplit[0];
                     // E.g. "12" with unit "C" gives "12 °C".
                     NewNode.StupneMax = ItemSplit[1] + " °" + (string)appSettings["celsiusNeboFahrenheit"];
@@ -270,7 +269,7 @@ namespace PanoramaApp1
                     string[] ItemSplit = item.Split('~');
 
                     DataNode NewNode = new DataNode();
-                    NewNode.id = Convert.ToInt32(i);
+                    NewNode.id = i;
                     string UrlPic = ItemSplit[0];
                     NewNode.StupneMax = ItemSplit[1] + " °" + (string)appSettings["celsiusNeboFahrenheit"];
                     NewNode.StupneMin = "Min " + ItemSplit[2] + " °" + (string)appSettings["celsiusNeboFahrenheit"];
