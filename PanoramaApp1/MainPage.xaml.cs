@@ -141,28 +141,28 @@ namespace PanoramaApp1
         }
         private void startLocServInBackground()
         {
-            BackgroundWorker dbWorker = new BackgroundWorker();
-            dbWorker.DoWork += (s, a) =>
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, a) =>
             {
                 // Waits up to 60 s for the service to start; the result is not checked.
                 this.watcher.TryStart(true, TimeSpan.FromMilliseconds(60000));
             };
-            dbWorker.RunWorkerCompleted += (s, a) =>
+            worker.RunWorkerCompleted += (s, a) =>
             {
             };
-            dbWorker.RunWorkerAsync();
+            worker.RunWorkerAsync();
         }
         private void stopLocServInBackground()
         {
-            BackgroundWorker dbWorker = new BackgroundWorker();
-            dbWorker.DoWork += (s, a) =>
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, a) =>
             {
                 this.watcher.Stop();
             };
-            dbWorker.RunWorkerCompleted += (s, a) =>
+            worker.RunWorkerCompleted += (s, a) =>
             {
             };
-            dbWorker.RunWorkerAsync();
+            worker.RunWorkerAsync();
         }
         void watcher_PositionChanged(object sender, GeoPositionChangedEventArgs<GeoCoordinate> e)
         {
@@ -358,8 +358,8 @@ namespace PanoramaApp1
         }
         private void hyperlinkButton1_Click(object sender, RoutedEventArgs e)
         {
-            BackgroundWorker dbWorker = new BackgroundWorker();
-            dbWorker.DoWork += (s, a) =>
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, a) =>
             {
                 EmailComposeTask emailComposeTask = new EmailComposeTask();
 
@@ -369,7 +369,7 @@ namespace PanoramaApp1
 
                 emailComposeTask.Show();
             };
-            dbWorker.RunWorkerAsync();
+            worker.RunWorkerAsync();
         }
         /// <summary>
         /// The button's label is the only record of the current state here: "Enable" means no task
@@ -518,14 +518,14 @@ namespace PanoramaApp1
 
         private void image1a_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            BackgroundWorker dbWorker = new BackgroundWorker();
-            dbWorker.DoWork += (s, a) =>
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, a) =>
             {
                 Microsoft.Phone.Tasks.WebBrowserTask webBrowserTask = new Microsoft.Phone.Tasks.WebBrowserTask();
                 webBrowserTask.URL = "http://www.sample-developer.example";
                 webBrowserTask.Show();
             };
-            dbWorker.RunWorkerAsync();
+            worker.RunWorkerAsync();
         }
 
         /// <summary>

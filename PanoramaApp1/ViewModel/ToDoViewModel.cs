@@ -116,9 +116,9 @@ namespace PanoramaApp1.ViewModel
         }
 
         // 构造函数
-        public ToDoViewModel(string toDoDBConnentionString)
+        public ToDoViewModel(string toDoDBConnectionString)
         {
-            this.toDoDB = new ToDoDataContext(toDoDBConnentionString);
+            this.toDoDB = new ToDoDataContext(toDoDBConnectionString);
         }
 
         // 查询显示三个集合内容
