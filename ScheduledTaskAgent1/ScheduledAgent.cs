@@ -126,9 +126,9 @@ namespace ScheduledTaskAgent1
             //weather
 
             WebClient webClient = new WebClient();
+            webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(wc_DownloadStringCompleted);
             // The coordinates go into the query as "lat,lon" with a dot decimal point, for example
             // 50.08,14.42.
-            webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(wc_DownloadStringCompleted);
             webClient.DownloadStringAsync(new Uri("http://free.worldweatheronline.com/feed/weather.ashx?q=" + currentLatitude.Replace(",",".") + "," + currentLongitude.Replace(",", ".") +"&format=xml&num_of_days=1&key=YOUR_API_KEY"));
 
             //reversegeocoding
